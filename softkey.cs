@@ -469,7 +469,7 @@ public class softkey
             a1 = (short)(my_random.Next(0, 255));
             b1 = (short)(my_random.Next(0, 255));
             if (ja > jb) { ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 21); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); negative = true; }
-            else { short t; t = (short)jb; jb = (short)ja; ja = t; ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 21); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); negative = false; }
+            else { short t; t = jb; jb = ja; ja = t; ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 21); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); negative = false; }
             if (result != 0)
             {
                 LastError = result;

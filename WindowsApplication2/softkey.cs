@@ -264,13 +264,13 @@ namespace WindowsApplication2
             a = s1.ToCharArray();
             if (s1.Length > 0)
             {
-                c=(short)((int)(a[0]) >> 8);
-                d=(short)((int)(a[0]) & 255);
+                c=(short)(a[0] >> 8);
+                d=(short)(a[0] & 255);
             }
             if (s1.Length > 1)
             {
-                e=(short)((int)(a[1]) >> 8);
-                f=(short)((int)(a[1]) & 255);
+                e=(short)(a[1] >> 8);
+                f=(short)(a[1] & 255);
             }
                
                 // The mixing below runs before info is checked. When info is nonzero the mixed
@@ -297,12 +297,12 @@ namespace WindowsApplication2
                         // The character is rebuilt as (high << 8) | low. The high and low parts
                         // are bytes after the casts above, so the result fits in a char.
                         a[0] = (char)(c << 8);
-                        a[0] = (char)((int)(a[0]) | (int)d);
+                        a[0] = (char)(a[0] | d);
                     }
                     if (s1.Length > 1)
                     {
                         a[1] = (char)(e << 8);
-                        a[1] = (char)((int)(a[1]) | (int)f);
+                        a[1] = (char)(a[1] | f);
                     }
                     if (s1.Length > 0)
                     {
@@ -313,13 +313,13 @@ namespace WindowsApplication2
                 b = s2.ToCharArray();
                 if (s2.Length > 0)
                 {
-                    c=(short)((int)(b[0]) >> 8);
-                    d=(short)((int)(b[0]) & 255);
+                    c=(short)(b[0] >> 8);
+                    d=(short)(b[0] & 255);
                 }
                 if (s2.Length > 1)
                 {
-                    e=(short)((int)(b[1]) >> 8);
-                    f=(short)((int)(b[1]) & 255);
+                    e=(short)(b[1] >> 8);
+                    f=(short)(b[1] & 255);
                 }
 
                 // The second string goes through the same call and the same mixing as the first.
@@ -344,12 +344,12 @@ namespace WindowsApplication2
                     if (s2.Length > 0)
                     {
                         b[0] = (char)(c << 8);
-                        b[0] = (char)((int)(b[0]) | (int)d);
+                        b[0] = (char)(b[0] | d);
                     }
                     if (s2.Length > 1)
                     {
                         b[1] = (char)(e << 8);
-                        b[1] = (char)((int)(b[1]) | (int)f);
+                        b[1] = (char)(b[1] | f);
                     }
                     if (s2.Length > 0)
                     {
@@ -378,13 +378,13 @@ namespace WindowsApplication2
             b = s2.ToCharArray();
             if (s1.Length > 0)
             {
-                c=(short)((int)(a[0]) >> 8);
-                d=(short)((int)(a[0]) & 255);
+                c=(short)(a[0] >> 8);
+                d=(short)(a[0] & 255);
             }
             if (s2.Length > 0)
             {
-                e=(short)((int)(b[0]) >> 8);
-                f=(short)((int)(b[0]) & 255);
+                e=(short)(b[0] >> 8);
+                f=(short)(b[0] & 255);
             }
           
                 int info = CalculateEx_2(w_str_2, ref c, ref d, ref e, ref f, KeyPath,16,2000);
@@ -407,12 +407,12 @@ namespace WindowsApplication2
                     if (s1.Length > 0)
                     {
                         a[0] = (char)(c << 8);
-                        a[0] = (char)((int)(a[0]) | (int)d);
+                        a[0] = (char)(a[0] | d);
                     }
                     if (s2.Length > 1)
                     {
                         b[0] = (char)(e << 8);
-                        b[0] = (char)((int)(b[0]) | (int)f);
+                        b[0] = (char)(b[0] | f);
                     }
                     if (s1.Length > 0)
                     {
@@ -448,13 +448,13 @@ namespace WindowsApplication2
             a = s1.ToCharArray();
             if (s1.Length > 0)
             {
-                b=(short)((int)(a[0]) >> 8);
-                c=(short)((int)(a[0]) & 255);
+                b=(short)(a[0] >> 8);
+                c=(short)(a[0] & 255);
             }
             if (s1.Length > 1)
             {
-                d=(short)((int)(a[1]) >> 8);
-                e=(short)((int)(a[1]) & 255);
+                d=(short)(a[1] >> 8);
+                e=(short)(a[1] & 255);
             }
             
                 int info = CalculateEx_2(w_str_2, ref b, ref c, ref d, ref e, KeyPath,16,2000);
@@ -477,12 +477,12 @@ namespace WindowsApplication2
                     if (s1.Length > 0)
                     {
                         a[0] = (char)(b << 8);
-                        a[0] = (char)((int)(a[0]) | (int)c);
+                        a[0] = (char)(a[0] | c);
                     }
                     if (s1.Length > 1)
                     {
                         a[1] = (char)(d << 8);
-                        a[1] = (char)((int)(a[1]) | (int)e);
+                        a[1] = (char)(a[1] | e);
                     }
                     if (s1.Length > 0)
                     {
@@ -671,7 +671,7 @@ namespace WindowsApplication2
                     c = (byte)(c ^ d);
                     add = false;
                 }
-                b = (short)d;
+                b = d;
                 if (info != 0)
                 {
                     LastError = info;
