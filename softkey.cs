@@ -367,7 +367,7 @@ public class softkey
         if ((a > 0 && b > 0) || (a < 0 && b < 0))
         {
             a = System.Math.Abs(a); b = System.Math.Abs(b); a = ((a + b) / b); b = 1;
-            bool negative;
+            bool add;
             short ja = (short)((a) - (((a) / 256) * 256));
             a -= ja;
 
@@ -377,14 +377,14 @@ public class softkey
             Random my_random = new Random();
             a1 = (short)(my_random.Next(0, 255));
             b1 = (short)(my_random.Next(0, 255));
-            if (ja > b) { jb = (short)b; ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 120); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 201); ja = (byte)((ja << 1) | (ja >> 7)); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)(ja ^ b1); negative = true; }
-            else { jb = (short)b; b = ja; ja = jb; ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 120); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 201); ja = (byte)((ja << 1) | (ja >> 7)); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)(ja ^ b1); negative = false; }
+            if (ja > b) { jb = (short)b; ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 120); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 201); ja = (byte)((ja << 1) | (ja >> 7)); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)(ja ^ b1); add = true; }
+            else { jb = (short)b; b = ja; ja = jb; ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 120); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 201); ja = (byte)((ja << 1) | (ja >> 7)); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)(ja ^ b1); add = false; }
             b = jb;
             if (result != 0)
             {
                 LastError = result;
             }
-            if (negative)
+            if (add)
             {
                 // Results below zero are returned as 0, so this path never returns a negative
                 // quotient.
@@ -449,7 +449,7 @@ public class softkey
         // is added or subtracted.
         byte[] array_ele = { 137, 146, 42, 233, 109, 242, 192, 193, 8, 0, 210, 152, 233, 242, 155, 99 };
         byte[] out_array = new byte[16];
-        bool negative;
+        bool add;
         LastError = E_Dec_6(E_Hkey, E_Lkey, array_ele, out_array, KeyPath);
         if (LastError != 0) return 0;
         bool n_negative = false;
@@ -468,13 +468,13 @@ public class softkey
             Random my_random = new Random();
             a1 = (short)(my_random.Next(0, 255));
             b1 = (short)(my_random.Next(0, 255));
-            if (ja > jb) { ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 21); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); negative = true; }
-            else { short t; t = jb; jb = ja; ja = t; ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 21); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); negative = false; }
+            if (ja > jb) { ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 21); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); add = true; }
+            else { short t; t = jb; jb = ja; ja = t; ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)(ja ^ 21); result = CalculateEx_2(out_array, ref ja, ref jb, ref a1, ref b1, KeyPath, 16, 2000); ja = (byte)((ja << 1) | (ja >> 7)); ja = (byte)((ja << 1) | (ja >> 7)); add = false; }
             if (result != 0)
             {
                 LastError = result;
             }
-            if (negative)
+            if (add)
             {
                 if (n_negative) return (-(a - b + ja));
                 else return (a - b + ja);

@@ -504,7 +504,7 @@ namespace WindowsApplication2
             if (LastError != 0) return 0;
             LastError = 0;
 
-            bool add = false;
+            bool n_negative = false;
 
             if (a > 0 && b > 0 || a < 0 && b < 0)
             {
@@ -512,7 +512,7 @@ namespace WindowsApplication2
                 {
                     a = -a;
                     b = -b;
-                    add = true;
+                    n_negative = true;
                 }
                 // c is a mod 120 (for example, a = 250 gives c = 10 and leaves a = 240). Only this
                 // remainder goes to the key, and the key's result is added back to the stripped a
@@ -542,7 +542,7 @@ namespace WindowsApplication2
                 {
                     LastError = info;
                 }
-                if (add)
+                if (n_negative)
                     return -(c + a + b);
                 else
                     return c + a + b;
@@ -562,12 +562,12 @@ namespace WindowsApplication2
             if (LastError != 0) return 0;
             LastError = 0;
 
-            bool add = false;
+            bool n_negative = false;
 
             if (a < 0)
             {
                 a = -a;
-                add = true;
+                n_negative = true;
             }
             short b = (short)(a - (a / 256) * 256);
             a -= b;
@@ -599,7 +599,7 @@ namespace WindowsApplication2
             }
             else
             {
-                if (add)
+                if (n_negative)
                     return -(b + a);
                 else
                     return b + a;
@@ -761,8 +761,8 @@ namespace WindowsApplication2
             if (LastError != 0) return 0;
             LastError = 0;
 
-            bool add,neg;
-            add=false;
+            bool n_negative,add;
+            n_negative=false;
 
 
             if (a > 0 && b > 0 || a < 0 && b < 0)
@@ -771,7 +771,7 @@ namespace WindowsApplication2
                 {
                     a = -a;
                     b = -b;
-                    add = true;
+                    n_negative = true;
                 }
                 short d = (short)(a - (a / 256) * 256);
                 short e = (short)(b - (b / 256) * 256);
@@ -795,7 +795,7 @@ namespace WindowsApplication2
                     d = (byte)(d ^ 189);
                     d = (byte)(d ^ g);
                     d = (byte)(d ^ 168);
-                    neg = true;
+                    add = true;
                 }
                 else
                 {
@@ -810,15 +810,15 @@ namespace WindowsApplication2
                     d = (byte)(d ^ 189);
                     d = (byte)(d ^ g);
                     d = (byte)(d ^ 168);
-                    neg = false;
+                    add = false;
                 }
                 if (info != 0)
                 {
                     LastError = info;
                 }
-                if (neg)
+                if (add)
                 {
-                    if (add) 
+                    if (n_negative) 
                         return -(a - b + d);
                     else
                          return a - b + d;
@@ -826,7 +826,7 @@ namespace WindowsApplication2
                 else
                 {
                   
-                    if (add) 
+                    if (n_negative) 
                         return -(a - b - d);
                     else 
                         return a - b - d;
