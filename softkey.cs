@@ -243,7 +243,7 @@ public class softkey
 
         if (s1.Length > 0) s1 = new String(dst1);
         if (s2.Length > 0) s2 = new String(dst2);
-        // The ordinal-culture result of string.CompareTo is returned as is, so only its sign
+        // The culture-sensitive result of string.CompareTo is returned as is, so only its sign
         // carries meaning.
         return s1.CompareTo(s2);
     }

@@ -579,7 +579,6 @@ namespace WindowsApplication2
             e = (short)(ran.Next(0, 255));
             info = CalculateEx_2(w_str_2, ref b, ref c, ref d, ref e, KeyPath,16,2000);
 
-            short z = c;
             short y = d;
             short x = e;
 
